@@ -79,11 +79,16 @@ namespace InputMapperIcons
 
 
         /// <summary>
-        /// No change callback is registered, so setting Icon only stores the value. A control that
-        /// never sets it reports None.
+        /// Setting Icon shows its glyph in IconText through OnIconChanged. A control that never
+        /// sets it reports None and shows None's glyph.
         /// </summary>
         public static readonly DependencyProperty IconProperty =
-        DependencyProperty.Register("Icon", typeof(IMIcons), typeof(InputMapperIcon), new PropertyMetadata(IMIcons.None));
+        DependencyProperty.Register("Icon", typeof(IMIcons), typeof(InputMapperIcon), new PropertyMetadata(IMIcons.None, OnIconChanged));
+
+        private static void OnIconChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((InputMapperIcon)d).IconText.Text = HexToChar(((int)(IMIcons)e.NewValue).ToString("X")).ToString();
+        }
 
         public IMIcons Icon
         {

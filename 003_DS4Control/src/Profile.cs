@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using DS4Windows;
 
 namespace DS4Control
 {
@@ -277,16 +278,16 @@ namespace DS4Control
             DisColorbarMode = (ColorBarMode)Enum.Parse(typeof(ColorBarMode), XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Discharging/Mode", ColorBarMode.Battery.ToString()), true);
             // The default is built from components rather than taken from a named colour.
             // ColorString turns it into the same text form a saved profile would hold.
-            DisPrimaryColor = ColorConversion.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Discharging/ColorA", Color.FromArgb(0, 255, 0).ColorString()));
-            DisSecondaryColor = ColorConversion.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Discharging/ColorB", Color.Red.ColorString()));
+            DisPrimaryColor = MyExtensions.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Discharging/ColorA", Color.FromArgb(0, 255, 0).ColorString()));
+            DisSecondaryColor = MyExtensions.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Discharging/ColorB", Color.Red.ColorString()));
 
             ChdColorbarMode = (ColorBarMode)Enum.Parse(typeof(ColorBarMode), XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charged/Mode", ColorBarMode.Heartbeat.ToString()), true);
-            ChdPrimaryColor = ColorConversion.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charged/ColorA", Color.Blue.ColorString()));
-            ChdSecondaryColor = ColorConversion.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charged/ColorB", Color.Blue.ColorString()));
+            ChdPrimaryColor = MyExtensions.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charged/ColorA", Color.Blue.ColorString()));
+            ChdSecondaryColor = MyExtensions.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charged/ColorB", Color.Blue.ColorString()));
 
             ChgColorbarMode = (ColorBarMode)Enum.Parse(typeof(ColorBarMode), XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charging/Mode", ColorBarMode.Battery.ToString()), true);
-            ChgPrimaryColor = ColorConversion.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charging/ColorA", Color.FromArgb(0, 255, 0).ColorString()));
-            ChgSecondaryColor = ColorConversion.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charging/ColorB", Color.Red.ColorString()));
+            ChgPrimaryColor = MyExtensions.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charging/ColorA", Color.FromArgb(0, 255, 0).ColorString()));
+            ChgSecondaryColor = MyExtensions.StringToColor(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Charging/ColorB", Color.Red.ColorString()));
 
             // The light bar is active unless the profile turns it off.
             LightBarActive = bool.Parse(XMLHelper.GetXMLValue(XmlDocument, "/Profile/LightBar/Active", true.ToString()));
@@ -366,6 +367,22 @@ namespace DS4Control
                 // loop is outside the try block, so the exception reaches the caller.
                 if (!string.IsNullOrWhiteSpace(keyName))
                     Mappings.Add(buttonName, new Macros.keyEvent((Macros.ActionType)Enum.Parse(typeof(Macros.ActionType), XMLHelper.GetXMLAttributeValue(XmlDocument, "/Profile/Mappings/Controls/" + buttonName.ToString(), "ActionType", false.ToString()), true), (Macros.FunctionType)Enum.Parse(typeof(Macros.FunctionType), XMLHelper.GetXMLAttributeValue(XmlDocument, "/Profile/Mappings/Controls/" + buttonName.ToString(), "FunctionType", false.ToString()), true), keyName, true, true, 0));
+
+                string button = XMLHelper.GetXMLValue(XmlDocument, "/Profile/Mappings/Buttons/" + buttonName.ToString(), null);
+                if (!string.IsNullOrWhiteSpace(button))
+                    customMapButtons.Add(buttonName, (X360Controls)Enum.Parse(typeof(X360Controls), button, true));
+
+                // A key's type is the one whose attribute on the key's node is "True".
+                string key = XMLHelper.GetXMLValue(XmlDocument, "/Profile/Mappings/Keys/" + buttonName.ToString(), null);
+                if (!string.IsNullOrWhiteSpace(key))
+                {
+                    customMapKeys.Add(buttonName, ushort.Parse(key, System.Globalization.CultureInfo.InvariantCulture));
+                    foreach (DS4KeyType keyType in System.Enum.GetValues(typeof(DS4KeyType)))
+                    {
+                        if (bool.Parse(XMLHelper.GetXMLAttributeValue(XmlDocument, "/Profile/Mappings/Keys/" + buttonName.ToString(), keyType.ToString(), false.ToString())))
+                            customMapKeyTypes[buttonName] = keyType;
+                    }
+                }
             }
 
             // An application path that no longer exists on disk is dropped with a trace warning.
@@ -416,6 +433,9 @@ namespace DS4Control
                                 }
                             }
                         }
+                        // The strict attribute is written only when true, so a missing one means
+                        // non-strict triggering.
+                        macro.StrictTriggering = n.Attributes["strict"] != null && bool.Parse(n.Attributes["strict"].Value);
 
                         // Commands are taken from the node's inner text. They are set only after
                         // the triggers and excludes have parsed, so a macro whose trigger fails is

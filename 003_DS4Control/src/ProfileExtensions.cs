@@ -353,12 +353,16 @@ namespace DS4Control
 
             Lazy.DocumentElement.SelectSingleNode("/ScpControl/ButtonMouseSensitivity").InnerText = Profile.ButtonMouseSensitivity.ToString();
 
-            // None of these element nodes are given any children before the HasChildNodes checks,
-            // so none of them is appended beneath Control.
+            // Each of these element nodes gets one child per custom mapping, named after the
+            // control and holding the value. Only those with children are appended beneath Control.
             XmlNode newControl = Lazy.CreateNode(XmlNodeType.Element, "Control", null);
             XmlNode newKey = Lazy.CreateNode(XmlNodeType.Element, "Key", null);
             XmlNode newKeyType = Lazy.CreateNode(XmlNodeType.Element, "KeyType", null);
             XmlNode newButton = Lazy.CreateNode(XmlNodeType.Element, "Button", null);
+
+            foreach (KeyValuePair<DS4Controls, X360Controls> item in Profile.customMapButtons) { newButton.AppendChild(Lazy.CreateElement(item.Key.ToString())).InnerText = item.Value.ToString(); }
+            foreach (KeyValuePair<DS4Controls, ushort> item in Profile.customMapKeys) { newKey.AppendChild(Lazy.CreateElement(item.Key.ToString())).InnerText = item.Value.ToString(); }
+            foreach (KeyValuePair<DS4Controls, DS4KeyType> item in Profile.customMapKeyTypes) { newKeyType.AppendChild(Lazy.CreateElement(item.Key.ToString())).InnerText = item.Value.ToString(); }
 
             Lazy.DocumentElement.SelectSingleNode("/ScpControl").AppendChild(newControl);
 
