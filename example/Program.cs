@@ -4,14 +4,13 @@ using Configuration;
 namespace Example
 {
     /// <summary>
-    /// Does the host program's part: makes the app-data folder, sets the settings from the
-    /// arguments (setting1 setting2 setting3), saves, loads and prints them.
+    /// Does the host program's part: sets the settings from the arguments (setting1 setting2
+    /// setting3), saves, loads and prints them.
     /// </summary>
     static class Program
     {
         static void Main(string[] args)
         {
-            System.IO.Directory.CreateDirectory(Paths.APP_DATA_DIR);
             Global.setting1 = int.Parse(args[0]);
             Global.setting2 = int.Parse(args[1]);
             Global.setting3 = args[2];

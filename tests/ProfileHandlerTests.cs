@@ -4,6 +4,7 @@ using System.Xml;
 using DS4Control;
 using Xunit;
 
+[Collection("AppData")]
 public class ProfileHandlerTests
 {
     static string WriteProfile(string application)

@@ -70,6 +70,7 @@ namespace Configuration
 
         public static Boolean Save()
         {
+            System.IO.Directory.CreateDirectory(Paths.APP_DATA_DIR);
             System.IO.File.WriteAllText(System.IO.Path.Combine(Paths.APP_DATA_DIR, "settings.json"), JsonConvert.SerializeObject(_instance, Formatting.Indented));
             return true;
         }

@@ -366,7 +366,7 @@ namespace DS4Control
                 // one value, GetValues lists that value twice and the second Add would throw. This
                 // loop is outside the try block, so the exception reaches the caller.
                 if (!string.IsNullOrWhiteSpace(keyName))
-                    Mappings.Add(buttonName, new Macros.keyEvent((Macros.ActionType)Enum.Parse(typeof(Macros.ActionType), XMLHelper.GetXMLAttributeValue(XmlDocument, "/Profile/Mappings/Controls/" + buttonName.ToString(), "ActionType", false.ToString()), true), (Macros.FunctionType)Enum.Parse(typeof(Macros.FunctionType), XMLHelper.GetXMLAttributeValue(XmlDocument, "/Profile/Mappings/Controls/" + buttonName.ToString(), "FunctionType", false.ToString()), true), keyName, true, true, 0));
+                    Mappings.Add(buttonName, new Macros.keyEvent((Macros.ActionType)Enum.Parse(typeof(Macros.ActionType), XMLHelper.GetXMLAttributeValue(XmlDocument, "/Profile/Mappings/Controls/" + buttonName.ToString(), "ActionType", Macros.ActionType.Keyboard.ToString()), true), (Macros.FunctionType)Enum.Parse(typeof(Macros.FunctionType), XMLHelper.GetXMLAttributeValue(XmlDocument, "/Profile/Mappings/Controls/" + buttonName.ToString(), "FunctionType", Macros.FunctionType.Normal.ToString()), true), keyName, true, true, 0));
 
                 string button = XMLHelper.GetXMLValue(XmlDocument, "/Profile/Mappings/Buttons/" + buttonName.ToString(), null);
                 if (!string.IsNullOrWhiteSpace(button))

@@ -114,9 +114,9 @@ namespace DS4Control
                         if (elem == null)
                         {
                             elem = xmlDocument.CreateElement(xpathpart.Replace("[]", string.Empty));
+                            result.AppendChild(elem);
                         }
 
-                        result.AppendChild(elem);
                         result = elem;
                     }
                 }
