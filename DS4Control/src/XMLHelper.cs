@@ -18,7 +18,7 @@ namespace DS4Control
             else
             {
                 node = Document.SelectSingleNode(Path);
-                if (Document.SelectSingleNode(Path) == null)
+                if (node == null)
                 {
                     node = GenerateXPathXmlElements(Document, Path);
                 }
@@ -35,7 +35,7 @@ namespace DS4Control
                 // string.
                 return DefaultValue;
             }
-            return node.InnerText.ToString();
+            return node.InnerText;
         }
 
         public static string[] GetXMLValueArray(this XmlDocument Document, string Path)
@@ -49,14 +49,14 @@ namespace DS4Control
             List<string> array = new List<string>();
             foreach (XmlNode node in nodes)
             {
-                array.Add(node.InnerText.ToString());
+                array.Add(node.InnerText);
             }
             return array.ToArray();
         }
         public static string GetXMLAttributeValue(this XmlDocument Document, string Path, string AttributeName, string DefaultValue = null)
         {
             XmlNode node = Document.SelectSingleNode(Path);
-            if(Document.SelectSingleNode(Path) == null){
+            if (node == null){
                 return DefaultValue;
             }
             // An existing element without the attribute also yields the default.
@@ -64,13 +64,13 @@ namespace DS4Control
             {
                 return DefaultValue;
             }
-            return node.Attributes[AttributeName].Value.ToString();
+            return node.Attributes[AttributeName].Value;
         }
 
         public static void SetXMLAttributeValue(this XmlDocument Document, string Path, string AttributeName, string Value)
         {
             XmlNode node = Document.SelectSingleNode(Path);
-            if (Document.SelectSingleNode(Path) == null)
+            if (node == null)
             {
                 node = GenerateXPathXmlElements(Document, Path);
             }
@@ -81,7 +81,7 @@ namespace DS4Control
             node.Attributes.SetNamedItem(attr);
         }
         /// <summary>
-        /// Create any missign elements along the lenght of a xpath. Returns the lement the xpath points to.
+        /// Create any missing elements along the length of an xpath. Returns the element the xpath points to.
         /// </summary>
         private static XmlNode GenerateXPathXmlElements(this XmlDocument xmlDocument, string xpath)
         {
