@@ -28,10 +28,7 @@ namespace DS4Control
         {
             get
             {
-                int r = DisPrimaryColorR;
-                int g = DisPrimaryColorG;
-                int b = DisPrimaryColorB;
-                return Color.FromArgb(r, g, b);
+                return Color.FromArgb(DisPrimaryColorR, DisPrimaryColorG, DisPrimaryColorB);
             } set
             {
                 DisPrimaryColorR = value.R;
@@ -46,10 +43,7 @@ namespace DS4Control
         {
             get
             {
-                int r = DisSecondaryColorR;
-                int g = DisSecondaryColorG;
-                int b = DisSecondaryColorB;
-                return Color.FromArgb(r, g, b);
+                return Color.FromArgb(DisSecondaryColorR, DisSecondaryColorG, DisSecondaryColorB);
             } set
             {
                 DisSecondaryColorR = value.R;
@@ -73,10 +67,7 @@ namespace DS4Control
         {
             get
             {
-                int r = ChgPrimaryColorR;
-                int g = ChgPrimaryColorG;
-                int b = ChgPrimaryColorB;
-                return Color.FromArgb(r, g, b);
+                return Color.FromArgb(ChgPrimaryColorR, ChgPrimaryColorG, ChgPrimaryColorB);
             } set
             {
                 ChgPrimaryColorR = value.R;
@@ -91,10 +82,7 @@ namespace DS4Control
         {
             get
             {
-                int r = ChgSecondaryColorR;
-                int g = ChgSecondaryColorG;
-                int b = ChgSecondaryColorB;
-                return Color.FromArgb(r, g, b);
+                return Color.FromArgb(ChgSecondaryColorR, ChgSecondaryColorG, ChgSecondaryColorB);
             } set
             {
                 ChgSecondaryColorR = value.R;
@@ -119,10 +107,7 @@ namespace DS4Control
         {
             get
             {
-                int r = ChdPrimaryColorR;
-                int g = ChdPrimaryColorG;
-                int b = ChdPrimaryColorB;
-                return Color.FromArgb(r, g, b);
+                return Color.FromArgb(ChdPrimaryColorR, ChdPrimaryColorG, ChdPrimaryColorB);
             } set
             {
                 ChdPrimaryColorR = value.R;
@@ -137,10 +122,7 @@ namespace DS4Control
         {
             get
             {
-                int r = ChdSecondaryColorR;
-                int g = ChdSecondaryColorG;
-                int b = ChdSecondaryColorB;
-                return Color.FromArgb(r, g, b);
+                return Color.FromArgb(ChdSecondaryColorR, ChdSecondaryColorG, ChdSecondaryColorB);
             } set
             {
                 ChdSecondaryColorR = value.R;
