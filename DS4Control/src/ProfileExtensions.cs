@@ -112,11 +112,10 @@ namespace DS4Control
         /// </summary>
         public static System.Drawing.Color StringToColor(string colorstring)
         {
-            byte[] ColorValues = new byte[3];
             // Trim removes only the outer braces. Any whitespace around the commas is left for
             // byte.Parse to handle.
             colorstring = colorstring.Trim('{', '}');
-            ColorValues = colorstring.Split(',').Select(h => { return byte.Parse(h); }).ToArray();
+            byte[] ColorValues = colorstring.Split(',').Select(h => byte.Parse(h)).ToArray();
 
             return System.Drawing.Color.FromArgb(ColorValues[0], ColorValues[1], ColorValues[2]);
         }
