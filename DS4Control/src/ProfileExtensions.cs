@@ -32,8 +32,8 @@ namespace DS4Control
             // is never null.
             if (ShellIcon.GetSmallIcon(path) != null)
             {
-                var x = ShellIcon.GetSmallIcon(path);
-                Icon = Imaging.CreateBitmapSourceFromHIcon(x.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                var icon = ShellIcon.GetSmallIcon(path);
+                Icon = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             }
             else Icon = new BitmapImage();
 
@@ -320,59 +320,59 @@ namespace DS4Control
             // The legacy document starts from the default template, and only the fields below are
             // overwritten. These SelectSingleNode lookups assume each node exists in that
             // template.
-            var Lazy = ProfileHandler.LoadProfile.GetDefault();
+            var LegacyXML = ProfileHandler.LoadProfile.GetDefault();
 
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/flushHIDQueue").InnerText = Profile.FlushHIDQueue.ToString();
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/idleDisconnectTimeout").InnerText = Profile.IdleDisconnectTimout.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/flushHIDQueue").InnerText = Profile.FlushHIDQueue.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/idleDisconnectTimeout").InnerText = Profile.IdleDisconnectTimout.ToString();
 
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/DisPrimaryColor").InnerText = ColorString(Profile.DisPrimaryColor);
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/DisSecondaryColor").InnerText = ColorString(Profile.DisSecondaryColor);
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/DisColorbarMode").InnerText = Profile.DisColorbarMode.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/DisPrimaryColor").InnerText = ColorString(Profile.DisPrimaryColor);
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/DisSecondaryColor").InnerText = ColorString(Profile.DisSecondaryColor);
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/DisColorbarMode").InnerText = Profile.DisColorbarMode.ToString();
 
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/ChgPrimaryColor").InnerText = ColorString(Profile.ChgPrimaryColor);
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/ChgSecondaryColor").InnerText = ColorString(Profile.ChgSecondaryColor);
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/ChgColorbarMode").InnerText = Profile.ChgColorbarMode.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/ChgPrimaryColor").InnerText = ColorString(Profile.ChgPrimaryColor);
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/ChgSecondaryColor").InnerText = ColorString(Profile.ChgSecondaryColor);
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/ChgColorbarMode").InnerText = Profile.ChgColorbarMode.ToString();
 
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/ChdPrimaryColor").InnerText = ColorString(Profile.ChdPrimaryColor);
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/ChdSecondaryColor").InnerText = ColorString(Profile.ChdSecondaryColor);
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/ChdColorbarMode").InnerText = Profile.ChdColorbarMode.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/ChdPrimaryColor").InnerText = ColorString(Profile.ChdPrimaryColor);
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/ChdSecondaryColor").InnerText = ColorString(Profile.ChdSecondaryColor);
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/ChdColorbarMode").InnerText = Profile.ChdColorbarMode.ToString();
 
             // Unlike the XML save, these values use the current culture's formatting.
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/RumbleBoost").InnerText = Profile.RumbleBoost.ToString();
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/touchSensitivity").InnerText = Profile.TouchSensitivity.ToString();
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/touchpadJitterCompensation").InnerText = Profile.TouchpadJitterCompensation.ToString();
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/lowerRCOn").InnerText = Profile.LowerRightClick.ToString();
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/tapSensitivity").InnerText = Profile.TapSensitivity.ToString();
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/doubleTap").InnerText = Profile.DoubleTap.ToString();
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/scrollSensitivity").InnerText = Profile.ScrollSensitivity.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/RumbleBoost").InnerText = Profile.RumbleBoost.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/touchSensitivity").InnerText = Profile.TouchSensitivity.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/touchpadJitterCompensation").InnerText = Profile.TouchpadJitterCompensation.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/lowerRCOn").InnerText = Profile.LowerRightClick.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/tapSensitivity").InnerText = Profile.TapSensitivity.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/doubleTap").InnerText = Profile.DoubleTap.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/scrollSensitivity").InnerText = Profile.ScrollSensitivity.ToString();
 
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/LeftTriggerMiddle").InnerText = Profile.LeftTriggerCenter.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/LeftTriggerMiddle").InnerText = Profile.LeftTriggerCenter.ToString();
 
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/RightTriggerMiddle").InnerText = Profile.RightTriggerCenter.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/RightTriggerMiddle").InnerText = Profile.RightTriggerCenter.ToString();
 
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl/ButtonMouseSensitivity").InnerText = Profile.ButtonMouseSensitivity.ToString();
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl/ButtonMouseSensitivity").InnerText = Profile.ButtonMouseSensitivity.ToString();
 
             // Each of these element nodes gets one child per custom mapping, named after the
             // control and holding the value. Only those with children are appended beneath Control.
-            XmlNode newControl = Lazy.CreateNode(XmlNodeType.Element, "Control", null);
-            XmlNode newKey = Lazy.CreateNode(XmlNodeType.Element, "Key", null);
-            XmlNode newKeyType = Lazy.CreateNode(XmlNodeType.Element, "KeyType", null);
-            XmlNode newButton = Lazy.CreateNode(XmlNodeType.Element, "Button", null);
+            XmlNode newControl = LegacyXML.CreateNode(XmlNodeType.Element, "Control", null);
+            XmlNode newKey = LegacyXML.CreateNode(XmlNodeType.Element, "Key", null);
+            XmlNode newKeyType = LegacyXML.CreateNode(XmlNodeType.Element, "KeyType", null);
+            XmlNode newButton = LegacyXML.CreateNode(XmlNodeType.Element, "Button", null);
 
-            foreach (KeyValuePair<DS4Controls, X360Controls> item in Profile.customMapButtons) { newButton.AppendChild(Lazy.CreateElement(item.Key.ToString())).InnerText = item.Value.ToString(); }
-            foreach (KeyValuePair<DS4Controls, ushort> item in Profile.customMapKeys) { newKey.AppendChild(Lazy.CreateElement(item.Key.ToString())).InnerText = item.Value.ToString(); }
-            foreach (KeyValuePair<DS4Controls, DS4KeyType> item in Profile.customMapKeyTypes) { newKeyType.AppendChild(Lazy.CreateElement(item.Key.ToString())).InnerText = item.Value.ToString(); }
+            foreach (KeyValuePair<DS4Controls, X360Controls> item in Profile.customMapButtons) { newButton.AppendChild(LegacyXML.CreateElement(item.Key.ToString())).InnerText = item.Value.ToString(); }
+            foreach (KeyValuePair<DS4Controls, ushort> item in Profile.customMapKeys) { newKey.AppendChild(LegacyXML.CreateElement(item.Key.ToString())).InnerText = item.Value.ToString(); }
+            foreach (KeyValuePair<DS4Controls, DS4KeyType> item in Profile.customMapKeyTypes) { newKeyType.AppendChild(LegacyXML.CreateElement(item.Key.ToString())).InnerText = item.Value.ToString(); }
 
-            Lazy.DocumentElement.SelectSingleNode("/ScpControl").AppendChild(newControl);
+            LegacyXML.DocumentElement.SelectSingleNode("/ScpControl").AppendChild(newControl);
 
             if (newButton.HasChildNodes) { newControl.AppendChild(newButton); }
             if (newKey.HasChildNodes) { newControl.AppendChild(newKey); }
             if (newKeyType.HasChildNodes) { newControl.AppendChild(newKeyType); }
             // The ScpControl node is re-appended under the document itself.
-            Lazy.AppendChild(Lazy.DocumentElement.SelectSingleNode("/ScpControl"));
-            if (newControl.HasChildNodes) { Lazy.DocumentElement.SelectSingleNode("/ScpControl").AppendChild(newControl); }
+            LegacyXML.AppendChild(LegacyXML.DocumentElement.SelectSingleNode("/ScpControl"));
+            if (newControl.HasChildNodes) { LegacyXML.DocumentElement.SelectSingleNode("/ScpControl").AppendChild(newControl); }
 
-            Lazy.Save(SavePath);
+            LegacyXML.Save(SavePath);
         }
 
         /// <summary>
